@@ -125,7 +125,7 @@ public class BrinerexAdsManager : MonoBehaviour {
 	}
 	
 	public bool ShouldShowAds () {
-		FetchSettings settings = FetchSettings.GetInstance;
+		ParseAdsService settings = ParseAdsService.GetInstance;
 		int launchesBeforeAds = settings.GetSetting(2, new string[] { SETTINGS_JSON_OBJ, SETTINGS_LAUNCHES_BEFORE_ADS });
 		float timeBetweenAds = settings.GetSetting(120.0f, new string[] { SETTINGS_JSON_OBJ, SETTINGS_TIME_BETWEEN_ADS });
 		bool enoughTimeElapsed = Mathf.Abs( this.lastAdShow - Time.realtimeSinceStartup ) >= timeBetweenAds;

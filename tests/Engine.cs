@@ -1,0 +1,46 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is static state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from a clean engine, prefs and stand-in state, with the console captured.
+public abstract class EngineTest {
+	protected StringWriter log = new StringWriter();
+
+	protected EngineTest() {
+		EngineHost.Reset();
+		foreach (Type type in typeof(ApiKeys).Assembly.GetTypes())
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!type.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
+		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Screen.width = 1080;
+		Screen.dpi = 420;
+		MoPub.rewardAmount = 1;
+		TapjoyUnity.Tapjoy.IsConnected = false;
+		TapjoyUnity.Tapjoy.balance = 0;
+		Console.SetOut(log);
+	}
+
+	protected int Count(string text) {
+		return log.ToString().Split(text).Length - 1;
+	}
+
+	protected static void Frames(int count, float seconds = 0.1f) {
+		for (int i = 0; i < count; i++) EngineHost.Step(seconds);
+	}
+
+	// Steps frames, each a tenth of a second, until done says so or 10 seconds have passed.
+	protected static void Until(Func<bool> done) {
+		for (int i = 0; i < 100 && !done(); i++) {
+			Thread.Sleep(5);
+			EngineHost.Step(0.1f);
+		}
+		Assert.True(done());
+	}
+}
