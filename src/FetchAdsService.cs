@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 public abstract class FetchAdsService : MonoBehaviour {
     private bool didSucceed = true;
     public float timeOut = 15.0f;
+    public string baseURL = "https://content.adconfig.example/AdConfig/";
     private const float MinTimeBetweenDownloads = 900;
 	private bool didTimeOut;
 	private int? downloadingVersion;
@@ -21,11 +22,11 @@ public abstract class FetchAdsService : MonoBehaviour {
 		{
 			usedDefault = false;
 			string ver = CurrentUnixTime().ToString();
-			return "https://content.adconfig.example/AdConfig/" + BrinerexAds.BrinerexAdsPlatform.getPlatform() + "/" + BrinerexAds.BrinerexAdsPlatform.getAppID() + ".json?t=" + ver;
+			return baseURL + BrinerexAds.BrinerexAdsPlatform.getPlatform() + "/" + BrinerexAds.BrinerexAdsPlatform.getAppID() + ".json?t=" + ver;
 		}
 		usedDefault = true;
 		string ver_ = CurrentUnixTime().ToString();
-        return "https://content.adconfig.example/AdConfig/" + BrinerexAds.BrinerexAdsPlatform.getPlatform() + "/default.json?t=" + ver_;
+        return baseURL + BrinerexAds.BrinerexAdsPlatform.getPlatform() + "/default.json?t=" + ver_;
     }
 
     protected virtual string ResourcesPath() {
