@@ -51,6 +51,7 @@ public class BrinerexAdsManager : MonoBehaviour {
 		BrinerexVideoManager.videoCancelled += VideoCurrencyCancelled;
 		
 		BrinerexInterstitialManager.interstitialDismissed += InterstitialDismissed;
+		BrinerexOfferwallManager.earnedCurrency += OfferwallCurrencyEarned;
 
 		TapjoyUnity.Tapjoy.OnGetCurrencyBalanceResponse += HandleOnGetCurrencyBalanceResponse;
 		TapjoyUnity.Tapjoy.OnGetCurrencyBalanceResponseFailure += HandleOnGetCurrencyBalanceResponseFailure;

@@ -18,6 +18,7 @@ public abstract class EngineTest {
 			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
 				if (!type.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
 		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+		Application.identifier = Program.AppID;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		Screen.width = 1080;
 		Screen.dpi = 420;
@@ -25,6 +26,16 @@ public abstract class EngineTest {
 		TapjoyUnity.Tapjoy.IsConnected = false;
 		TapjoyUnity.Tapjoy.balance = 0;
 		Console.SetOut(log);
+	}
+
+	// A launch of the game: the example's scene, asking for the ad config at configURL.
+	protected static BrinerexAdsManager Launch(string configURL = null) {
+		Program.LoadScene(configURL ?? Program.ConfigURL);
+		return BrinerexAdsManager.Instance;
+	}
+
+	protected static int Coins() {
+		return KeychainPrefs.GetInt("InventoryManager_Coins", 0);
 	}
 
 	protected int Count(string text) {
