@@ -42,6 +42,7 @@ namespace TapjoyUnity {
 		}
 
 		public void RequestContent() {
+			Debug.Log("Tapjoy: " + name + " content requested");
 			EngineHost.Later(() => {
 				available = true;
 				EngineHost.Later(() => ready = true);

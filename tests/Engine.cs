@@ -13,10 +13,7 @@ public abstract class EngineTest {
 	protected StringWriter log = new StringWriter();
 
 	protected EngineTest() {
-		EngineHost.Reset();
-		foreach (Type type in typeof(ApiKeys).Assembly.GetTypes())
-			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-				if (!type.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
+		Quit();
 		Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
 		Application.identifier = Program.AppID;
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -28,10 +25,27 @@ public abstract class EngineTest {
 		Console.SetOut(log);
 	}
 
+	// The game's process ends: a fresh engine and no listeners left on static delegates. The player
+	// data stays.
+	protected static void Quit() {
+		EngineHost.Reset();
+		foreach (Type type in typeof(ApiKeys).Assembly.GetTypes())
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (!type.ContainsGenericParameters && typeof(Delegate).IsAssignableFrom(field.FieldType)) field.SetValue(null, null);
+	}
+
 	// A launch of the game: the example's scene, asking for the ad config at configURL.
 	protected static BrinerexAdsManager Launch(string configURL = null) {
 		Program.LoadScene(configURL ?? Program.ConfigURL);
 		return BrinerexAdsManager.Instance;
+	}
+
+	// An ad config address where nothing is served.
+	protected const string NoConfig = "file:///no/such/folder/";
+
+	// The ad config's timeBetweenAds, -1 while none is read.
+	protected static float TimeBetweenAds() {
+		return ParseAdsService.GetInstance.GetSetting(-1f, new string[] { "InterstitialSettings", "timeBetweenAds" });
 	}
 
 	protected static int Coins() {
@@ -49,7 +63,7 @@ public abstract class EngineTest {
 	// Steps frames, each a tenth of a second, until done says so or 10 seconds have passed.
 	protected static void Until(Func<bool> done) {
 		for (int i = 0; i < 100 && !done(); i++) {
-			Thread.Sleep(5);
+			Thread.Sleep(10);
 			EngineHost.Step(0.1f);
 		}
 		Assert.True(done());

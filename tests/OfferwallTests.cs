@@ -18,4 +18,30 @@ public class OfferwallTests : EngineTest {
 		Assert.Equal(7, Coins());
 		Assert.False(ads.ShowingAd);
 	}
+
+	[Fact]
+	public void TheWallNeedsAConnectionAndReadyContent() {
+		BrinerexAdsManager ads = Launch();
+		Assert.False(ads.HasOfferwall());
+		Until(() => Tapjoy.IsConnected);
+		Assert.False(ads.HasOfferwall());
+		Assert.Equal(2, Count("Tapjoy: Offerwall content requested"));
+		Frames(1);
+		Assert.True(ads.HasOfferwall());
+		ads.ShowOffers();
+		Assert.Equal(0, Count("Tapjoy: Offerwall shown"));
+		Frames(1);
+		ads.ShowOffers();
+		Assert.Equal(1, Count("Tapjoy: Offerwall shown"));
+		Assert.Equal(3, Count("Tapjoy: Offerwall content requested"));
+	}
+
+	[Fact]
+	public void TheBalanceIsAwardedAndSpent() {
+		Tapjoy.balance = 5;
+		Launch();
+		Until(() => Tapjoy.balance == 0);
+		// Both BrinerexAdsManager and BrinerexOfferwallManager listen to the balance, and each awards it.
+		Assert.Equal(10, Coins());
+	}
 }
