@@ -52,13 +52,14 @@ public class ConfigTests : EngineTest {
 		Launch();
 		Until(() => TimeBetweenAds() == 0.1f);
 		int downloads = Count("Fetching from");
-		Resume(14 * 60);
+		Resume(10 * 60);
 		Assert.Equal(downloads, Count("Fetching from"));
-		Resume(16 * 60);
+		Resume(20 * 60);
 		Assert.Equal(downloads + 1, Count("Fetching from"));
 	}
 
-	// A resume, the last download having been that many seconds ago.
+	// A resume, the last download having been that many seconds ago (the time is a float, to about
+	// two minutes).
 	void Resume(float secondsSinceDownload) {
 		PlayerPrefs.SetFloat("ParseAdsServiceLastDownload", ParseAdsService.GetInstance.CurrentUnixTime() - secondsSinceDownload);
 		EngineHost.Pause(true);
