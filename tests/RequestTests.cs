@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 using Xunit;
 
-public class InterstitialTests : EngineTest {
+public class RequestTests : EngineTest {
 	const string Request = "MoPub: requestInterstitialAd placeholder-interstitial-phone";
 
 	[Fact]
