@@ -52,6 +52,7 @@ public class BrinerexAdsManager : MonoBehaviour {
 		
 		BrinerexInterstitialManager.interstitialDismissed += InterstitialDismissed;
 		BrinerexOfferwallManager.earnedCurrency += OfferwallCurrencyEarned;
+		TapjoyUnity.TJPlacement.OnContentDismiss += OfferwallDismissed;
 
 		TapjoyUnity.Tapjoy.OnGetCurrencyBalanceResponse += HandleOnGetCurrencyBalanceResponse;
 		TapjoyUnity.Tapjoy.OnGetCurrencyBalanceResponseFailure += HandleOnGetCurrencyBalanceResponseFailure;
@@ -85,6 +86,10 @@ public class BrinerexAdsManager : MonoBehaviour {
 	private void OfferwallCurrencyEarned(int awarded) {
 		this.showingAd = false;
 		this.CurrencyEarned(awarded, false);
+	}
+	
+	private void OfferwallDismissed(TapjoyUnity.TJPlacement placement) {
+		this.showingAd = false;
 	}
 	
 	private IEnumerator GotCurrencyInternal(InventoryManager.ComsumableType type, int amount) {
@@ -149,8 +154,8 @@ public class BrinerexAdsManager : MonoBehaviour {
 		if ( !this.HasOfferwall() )
 			return;
 		
-		BrinerexOfferwallManager.instance.ShowOffers();
-		this.showingAd = true;
+		if ( BrinerexOfferwallManager.instance.ShowOffers() )
+			this.showingAd = true;
 	}
 	
 	public void ShowResurrectVideo() {

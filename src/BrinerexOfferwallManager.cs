@@ -72,10 +72,10 @@ public class BrinerexOfferwallManager : MonoBehaviour
 		return canPlay;
 	}
 
-    public void ShowOffers() 
+    public bool ShowOffers() 
     {
 		if (!CanShowOffers ()) {
-			return;
+			return false;
 		}
 
 		Debug.Log("BrinerexOfferwall: show offers");
@@ -83,14 +83,16 @@ public class BrinerexOfferwallManager : MonoBehaviour
 		if (TapjoyUnity.Tapjoy.IsConnected) {
 			if (_tapjoyOfferwall != null) {
 				// CanShowOffers also accepts available content, but the wall opens only when
-				// content is ready. Otherwise this call does nothing.
+				// content is ready. Otherwise this call shows nothing and returns false.
 				if (_tapjoyOfferwall.IsContentReady ()) {
 					_tapjoyOfferwall.ShowContent ();
 					// New content is requested right after showing so the placement refills.
 					_tapjoyOfferwall.RequestContent ();
+					return true;
 				}
 			}
 		}
+		return false;
     }
 
     #endregion
@@ -125,7 +127,7 @@ public class BrinerexOfferwallManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The currency handlers follow the enabled state, so events that arrive while disabled are not
+	/// The currency handlers follow the enabled state, so currency earned while disabled is not
 	/// awarded.
 	/// </summary>
 	void OnEnable () {
@@ -148,8 +150,7 @@ public class BrinerexOfferwallManager : MonoBehaviour
 
 		Debug.Log("BrinerexOfferwall: HandleGetCurrencyBalanceResponse: currencyName: " + currencyName + ", balance: " + balance);
 
-		// The fetched balance is awarded as if it were earned, so any positive balance is granted.
-		awardOfferwallCurrency (balance);
+		// The balance is awarded and spent by BrinerexAdsManager, so it is only logged here.
 	}
 
 	public void HandleGetCurrencyBalanceResponseFailure (string error) {
@@ -167,11 +168,11 @@ public class BrinerexOfferwallManager : MonoBehaviour
 	#region Reward
 
 	/// <summary>
-	/// Zero and negative amounts are dropped.
+	/// Zero and negative amounts, and any amount while nothing listens, are dropped.
 	/// </summary>
 	private void awardOfferwallCurrency (int amount) {
 		
-		if (amount > 0) {
+		if (amount > 0 && earnedCurrency != null) {
 			earnedCurrency (amount);
 		}
 	}

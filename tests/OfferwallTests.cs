@@ -17,6 +17,9 @@ public class OfferwallTests : EngineTest {
 		Tapjoy.OnEarnedCurrency("Coins", 7);
 		Assert.Equal(7, Coins());
 		Assert.False(ads.ShowingAd);
+		BrinerexOfferwallManager.earnedCurrency = null;
+		Tapjoy.OnEarnedCurrency("Coins", 4);
+		Assert.Equal(7, Coins());
 	}
 
 	[Fact]
@@ -30,10 +33,13 @@ public class OfferwallTests : EngineTest {
 		Assert.True(ads.HasOfferwall());
 		ads.ShowOffers();
 		Assert.Equal(0, Count("Tapjoy: Offerwall shown"));
+		Assert.False(ads.ShowingAd);
 		Frames(1);
 		ads.ShowOffers();
 		Assert.Equal(1, Count("Tapjoy: Offerwall shown"));
 		Assert.Equal(3, Count("Tapjoy: Offerwall content requested"));
+		// Closed without earning.
+		Until(() => !ads.ShowingAd);
 	}
 
 	[Fact]
@@ -41,7 +47,6 @@ public class OfferwallTests : EngineTest {
 		Tapjoy.balance = 5;
 		Launch();
 		Until(() => Tapjoy.balance == 0);
-		// Both BrinerexAdsManager and BrinerexOfferwallManager listen to the balance, and each awards it.
-		Assert.Equal(10, Coins());
+		Assert.Equal(5, Coins());
 	}
 }
