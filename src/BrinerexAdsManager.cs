@@ -49,6 +49,8 @@ public class BrinerexAdsManager : MonoBehaviour {
 	private void SetupCallbacks() {
 		BrinerexVideoManager.videoCompleted += VideoCurrencyEarned;
 		BrinerexVideoManager.videoCancelled += VideoCurrencyCancelled;
+		BrinerexVideoManager.resurrectCompleted += ResurrectCompleted;
+		BrinerexVideoManager.resurrectCancelled += VideoCurrencyCancelled;
 		
 		BrinerexInterstitialManager.interstitialDismissed += InterstitialDismissed;
 		BrinerexOfferwallManager.earnedCurrency += OfferwallCurrencyEarned;
@@ -80,6 +82,10 @@ public class BrinerexAdsManager : MonoBehaviour {
 	}
 	
 	private void VideoCurrencyCancelled() {
+		this.showingAd = false;
+	}
+	
+	private void ResurrectCompleted(int awarded) {
 		this.showingAd = false;
 	}
 	

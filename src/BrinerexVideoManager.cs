@@ -22,7 +22,8 @@ public class BrinerexVideoManager : MonoBehaviour
     bool mopubVideoRequestPending = false;
     private const string MoPubYerdyName = "MoPubRewardedVideo";
     /// <summary>
-    /// Chooses which delegates the next close fires. Close, expiry and failed play clear it.
+    /// Chooses which delegates the next close fires. Close, expiry, failed play and a resurrection
+    /// with no video loaded clear it.
     /// </summary>
     private bool isResurrect = false;
     
@@ -98,7 +99,9 @@ public class BrinerexVideoManager : MonoBehaviour
 
     public void ShowResurrectionVideo () {
         isResurrect = true;
-        ShowVideo ();
+        if (!ShowVideo ()) {
+            isResurrect = false;
+        }
     }
     
     public bool ShowVideo() {

@@ -41,6 +41,7 @@ public class VideoTests : EngineTest {
 		Until(() => revived != 0);
 		Assert.Equal(1, revived);
 		Assert.Equal(0, Coins());
+		Assert.False(ads.ShowingAd);
 	}
 
 	[Fact]
@@ -56,6 +57,9 @@ public class VideoTests : EngineTest {
 		ads.ShowResurrectVideo();
 		videos.OnRewardedClosed("placeholder-rewarded");
 		Assert.True(cancelled);
+		Assert.False(ads.ShowingAd);
+		// No video is loaded now.
+		videos.ShowResurrectionVideo();
 		// The video's own reward and close now come after the revive was closed.
 		Until(() => completed != 0);
 		videos.ShowResurrectionVideo();
