@@ -21,12 +21,12 @@ public class BrinerexAdsManager : MonoBehaviour {
 	}
 	
 	private void Awake() {
-		this.launchCount++;
 		this.lastAdShow = Time.realtimeSinceStartup;
 		if (instance != null ) {
 			Destroy( gameObject );
 			return;
 		}
+		this.launchCount++;
 		instance = this;
 		DontDestroyOnLoad( gameObject );
 	}
