@@ -171,7 +171,9 @@ public abstract class FetchAdsService : MonoBehaviour {
             WWW www = new WWW(url);
             StartCoroutine(WaitForRequest(www, !usedDefault));
         }
-        catch {}
+        catch (Exception e) {
+            Debug.LogError(this.name + ": Error starting download: " + e.Message);
+        }
     }
 	
 	private IEnumerator TimeOut(float timeout) {
@@ -217,9 +219,9 @@ public abstract class FetchAdsService : MonoBehaviour {
         if( LocalCacheFile() == null ) return;
 		string path = PersistantFilePath();
 		try {
-            System.IO.StreamWriter writer = System.IO.File.CreateText(path);
-            writer.Write(contents);
-	        writer.Close();
+            using (System.IO.StreamWriter writer = System.IO.File.CreateText(path)) {
+                writer.Write(contents);
+            }
 		}
 		catch {
 			Debug.Log("Failed to write to path! (" + path + ")");
