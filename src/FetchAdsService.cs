@@ -21,12 +21,10 @@ public abstract class FetchAdsService : MonoBehaviour {
 		if (!forceDefault) 
 		{
 			usedDefault = false;
-			string ver = CurrentUnixTime().ToString();
-			return baseURL + BrinerexAds.BrinerexAdsPlatform.getPlatform() + "/" + BrinerexAds.BrinerexAdsPlatform.getAppID() + ".json?t=" + ver;
+			return baseURL + BrinerexAds.BrinerexAdsPlatform.getPlatform() + "/" + BrinerexAds.BrinerexAdsPlatform.getAppID() + ".json?t=" + CurrentUnixTime().ToString();
 		}
 		usedDefault = true;
-		string ver_ = CurrentUnixTime().ToString();
-        return baseURL + BrinerexAds.BrinerexAdsPlatform.getPlatform() + "/default.json?t=" + ver_;
+        return baseURL + BrinerexAds.BrinerexAdsPlatform.getPlatform() + "/default.json?t=" + CurrentUnixTime().ToString();
     }
 
     protected virtual string ResourcesPath() {
@@ -92,11 +90,10 @@ public abstract class FetchAdsService : MonoBehaviour {
 		byte[] bytes = new UTF8Encoding().GetBytes(input);
 		bytes = md5.ComputeHash(bytes);
 		StringBuilder builder = new StringBuilder();
-		foreach (byte num2 in bytes) {
-			builder.Append(num2.ToString("x2").ToLower());
+		foreach (byte b in bytes) {
+			builder.Append(b.ToString("x2").ToLower());
 		}
-		string str2 = builder.ToString();
-		return str2;
+		return builder.ToString();
 	}
 
     protected virtual void Awake() {
