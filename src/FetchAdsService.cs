@@ -192,7 +192,7 @@ public abstract class FetchAdsService : MonoBehaviour {
 			downloadingVersion = null;
 			this.didSucceed = true;
 	        // check for errors
-	        if (www.error == null && www.text != null && www.text != null && !www.text.Contains("<Error><Code>")) {
+	        if (www.error == null && www.text != null && !www.text.Contains("<Error><Code>")) {
 	            Parse(www.text);
 	            WriteToDisk(www.text);
 				PlayerPrefs.SetString(LastVersionSignatureKey(), trustworthySig(www.text));
