@@ -37,11 +37,10 @@ public class ApiKeys : ScriptableObject {
     }
 
     private static bool IS_TABLET() {
-		float srn = Screen.dpi;
-		float swi = Screen.width;
-		float minWidth = srn * BANNER_WIDTH / DP;
-		bool large_screen = ( swi >= minWidth );
-		return large_screen;
+		float dpi = Screen.dpi;
+		float width = Screen.width;
+		float minWidth = dpi * BANNER_WIDTH / DP;
+		return ( width >= minWidth );
 	}
 
 	public string MOPUB_BANNER_ID(Resolution screenRes, out bool isTablet) {
